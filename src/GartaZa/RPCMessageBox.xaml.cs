@@ -77,7 +77,7 @@ namespace GartaZa
                     {
                         // The pipe client receives the decoded MachineId; a null pipeClient skips
                         // the cancel.
-                        RPCWebOpener.App.pipeClient?.CancelConnection(objmainWindow.Am.Base64Decode(RPCWebOpener.App.MachineId));
+                        RPCWebOpener.App.pipeClient?.CancelConnection(RPCWebOpener.MainWindow.Base64Decode(RPCWebOpener.App.MachineId));
                     }
                 }
                 try

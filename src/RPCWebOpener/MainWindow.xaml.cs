@@ -219,7 +219,7 @@ namespace RPCWebOpener
                 {
                     App.hostaccesscontrol.enablePersonalKeyAuthentication = true;
                 }
-                PerformanceCodecJson.Instance.UpdateJsonSettingCommandLineParameters(App.CmdLineArgs.webLoginUser, Base64Decode(App.CmdLineArgs.brokerServer), App.Base64Decode(App.CmdLineArgs.username), App.GetMACAddress(string.Empty), App.CmdLineArgs.viewerAccessToken, App.CmdLineArgs.sessionIdleTimeout);
+                PerformanceCodecJson.Instance.UpdateJsonSettingCommandLineParameters(App.CmdLineArgs.webLoginUser, Base64Decode(App.CmdLineArgs.brokerServer), Base64Decode(App.CmdLineArgs.username), GetMACAddress(string.Empty), App.CmdLineArgs.viewerAccessToken, App.CmdLineArgs.sessionIdleTimeout);
                 PerformanceCodecJson.Instance.UpdateJsonSettinguserTypeInfo(App.userTypeInfoPerf, App.userComputerSettingsPerf);
                 PerformanceCodecJson.Instance.UpdateJsonSettingAccessControlAndFaeture(App.hostfeatures, App.hostaccesscontrol);
                 SyncJsonAndXmlCredentials();

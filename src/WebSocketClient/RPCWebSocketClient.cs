@@ -68,7 +68,7 @@ namespace WebSocketClient
         }
         private void ws_OnMessage(object sender, WebSocketSharp.MessageEventArgs e)
         {
-            if (e.Type == Opcode.Binary)
+            if (e.IsBinary)
             {
                 // Binary messages are enqueued under _handle, but the readers dequeue without
                 // taking it.
@@ -89,7 +89,7 @@ namespace WebSocketClient
                     }
                 }
             }
-            else if (e.Type == Opcode.Text)
+            else if (e.IsText)
             {
                 // A text frame carrying success code 202 marks the link as up and is not queued;
                 // error code 404 marks it down and raises onDisconnected instead of being queued.
@@ -113,7 +113,7 @@ namespace WebSocketClient
                     _textMessageQueue.Enqueue(e.Data);
                 }
             }
-            else if (e.Type == Opcode.Ping)
+            else if (e.IsPing)
             {
                 isPingRevd = true;
             }
