@@ -410,7 +410,7 @@ namespace RPCWebOpener
                 {
                     foreach (string item in GetListOfWindowsTitle())
                     {
-                        if (item.Contains(_machineName + " - "))
+                        if (item.StartsWith(_machineName + " - "))
                         {
                             return true;
                         }
@@ -909,6 +909,7 @@ namespace RPCWebOpener
                 {
                     Log.WriteErrorLog("Launch CoreViewer : " + RPCPath);
                     App.viewerProcess = Process.Start(new ProcessStartInfo(RPCPath, cmdLine) { LoadUserProfile = true, UseShellExecute = true });
+                    App.bLaunchedClassicCoreViewer = true;
                     Log.WriteErrorLog("CoreViewer Launched Pid : " + App.viewerProcess.Id.ToString());
                 }
             }
@@ -1740,7 +1741,7 @@ namespace RPCWebOpener
                 proxyPort = iniFile.Read("proxyport", "Proxy Settings");
                 proxyUsername = iniFile.Read("username", "Proxy Settings");
                 proxyPassword = iniFile.Read("password", "Proxy Settings");
-                if (proxyIP != null || proxyIP != string.Empty)
+                if (!string.IsNullOrEmpty(proxyIP))
                 {
                     proxyUrl = "http://" + proxyIP + ":" + proxyPort;
                 }

@@ -129,10 +129,10 @@ namespace WebSocketClient
             {
                 //Timeout
                 int nCounter = 0;
-                // A timeout above 1000 ms becomes a count of 100 ms sleeps equal to timeout/50, so
-                // 2000 gives 40 polls or about 4 s; zero or anything up to 1000 gives 200 polls,
+                // A timeout above 1000 ms becomes a count of 100 ms sleeps equal to timeout/100, so
+                // 2000 gives 20 polls or about 2 s; zero or anything up to 1000 gives 200 polls,
                 // about 20 s. A negative timeout skips this branch and waits with no limit.
-                nTimeout = nTimeout > 1000 ? nTimeout / 50 : 200;
+                nTimeout = nTimeout > 1000 ? nTimeout / 100 : 200;
                 while (_binaryMessageQueue.Count <= 0)
                 {
                     nCounter++;

@@ -930,7 +930,7 @@ namespace ZaldaRio
                             }
                         }
                     }
-                    decryptedHostKey = Encoding.ASCII.GetString(decrypted, 0, decrypted.Length).TrimEnd(char.MinValue);
+                    decryptedHostKey = Encoding.UTF8.GetString(decrypted, 0, decrypted.Length).TrimEnd(char.MinValue);
 
                 }
                 catch (Exception ex)
@@ -1065,7 +1065,8 @@ namespace ZaldaRio
                 {
                     if (HostDesc != null && HostDesc.Count > 0)
                     {
-                        WriteHostDescriptionsXML(HostDesc, "modifyUser");
+                        // The writer rewrites only the list's last entry: the host's own goes last.
+                        WriteHostDescriptionsXML(HostDesc.OrderBy(d => d.Split('|')[0] == HostDes.Trim()).ToList(), "modifyUser");
                     }
                 }
                 catch (Exception)
