@@ -33,14 +33,15 @@ namespace Broker
             server.SslConfiguration.EnabledSslProtocols = SslProtocols.Tls12;
             server.AddWebSocketService<RemoteHosts>("/proxy/remotehosts");
             server.Start();
+            WebSocketSessionManager sessions = server.WebSocketServices["/proxy/remotehosts"].Sessions;
             new Thread(() =>
             {
                 while (server.IsListening)
                 {
                     Thread.Sleep(3000);
-                    foreach (string id in server.WebSocketServices["/proxy/remotehosts"].Sessions.ActiveIDs.ToList())
+                    foreach (string id in sessions.ActiveIDs.ToList())
                     {
-                        server.WebSocketServices["/proxy/remotehosts"].Sessions.PingTo(id);
+                        sessions.PingTo(id);
                     }
                 }
             }) { IsBackground = true }.Start();
