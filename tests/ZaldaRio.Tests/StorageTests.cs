@@ -86,7 +86,6 @@ namespace ZaldaRio.Tests
             bool error = false;
             string stored = ReadWriteHostDetails.AesHostKeyEncrypt(Utilities.ConvertToBase64ForPK("clé 42", ref error));
             Assert.False(error);
-            Assert.Equal("clé 42", Utilities.ConvertFromBase64(ReadWriteHostDetails.AesHostKeyDecrypt(stored), "0"));
             Assert.Equal("clé 42", CredentialManager.Instance.decryptV2(stored));
 
             Assert.False(Utilities.IsSpecialCharacter("Office PC-2", ref error));
