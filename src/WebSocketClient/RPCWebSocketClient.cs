@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Net.Sockets;
@@ -11,8 +12,8 @@ namespace WebSocketClient
     {
         private WebSocket ws = null;
         private Object _handle = new Object();
-        private Queue<Byte[]> _binaryMessageQueue;
-        private Queue<string> _textMessageQueue;
+        private ConcurrentQueue<Byte[]> _binaryMessageQueue;
+        private ConcurrentQueue<string> _textMessageQueue;
         public bool isConnected = false;
         public bool isPingRevd = false;
         public int pingNotRevdCounter = 0;
@@ -37,8 +38,8 @@ namespace WebSocketClient
                 //We need Control Message
                 ws.EmitOnPing = true;
 
-                _binaryMessageQueue = new Queue<Byte[]>();
-                _textMessageQueue = new Queue<string>();
+                _binaryMessageQueue = new ConcurrentQueue<Byte[]>();
+                _textMessageQueue = new ConcurrentQueue<string>();
 
                 // Set the TLS version.
                 ws.SslConfiguration.EnabledSslProtocols = sslProtocolVersion;
@@ -70,8 +71,7 @@ namespace WebSocketClient
         {
             if (e.IsBinary)
             {
-                // Binary messages are enqueued under _handle, but the readers dequeue without
-                // taking it.
+                // The queues are concurrent: a reader tests for a message and takes it in one step.
                 lock (_handle)
                 {
                     try
@@ -125,15 +125,16 @@ namespace WebSocketClient
         }
         public byte[] RecieveDataAsBinary(int nTimeout = 0)
         {
+            byte[] data;
             if (nTimeout > -1)
             {
                 //Timeout
                 int nCounter = 0;
-                // A timeout above 1000 ms becomes a count of 100 ms sleeps equal to timeout/100, so
-                // 2000 gives 20 polls or about 2 s; zero or anything up to 1000 gives 200 polls,
-                // about 20 s. A negative timeout skips this branch and waits with no limit.
-                nTimeout = nTimeout > 1000 ? nTimeout / 100 : 200;
-                while (_binaryMessageQueue.Count <= 0)
+                // A positive timeout becomes a count of 100 ms sleeps equal to timeout/100, so
+                // 2000 gives 20 polls or about 2 s; zero gives 200 polls, about 20 s. A negative
+                // timeout skips this branch and waits with no limit.
+                nTimeout = nTimeout > 0 ? nTimeout / 100 : 200;
+                while (!_binaryMessageQueue.TryDequeue(out data))
                 {
                     nCounter++;
                     Thread.Sleep(100);
@@ -143,18 +144,17 @@ namespace WebSocketClient
             }
             else
             {
-                while (_binaryMessageQueue.Count <= 0)
+                while (!_binaryMessageQueue.TryDequeue(out data))
                 {
                     Thread.Sleep(100);
                 }
             }
-            // Reached only after the queue was seen non-empty; a second reader can still empty it
-            // first.
-            return _binaryMessageQueue.Dequeue();
+            return data;
         }
         public string RecieveDataAsString()
         {
-            while (_textMessageQueue.Count <= 0)
+            string data;
+            while (!_textMessageQueue.TryDequeue(out data))
             {
                 if (isConnected)
                 {
@@ -186,7 +186,7 @@ namespace WebSocketClient
             }
             if (_textMessageQueue != null)
             {
-                return _textMessageQueue.Dequeue();
+                return data;
             }
             else
             {
