@@ -435,6 +435,15 @@ namespace ZaldaRio
 			int length = 0;
             if (modifyValue == "modifyUser")
             {
+                if (hDList.Count > 1)
+                {
+                    // What follows replaces one host's entry: each host of the list is written in turn.
+                    foreach (string hd in hDList)
+                    {
+                        WriteHostDescriptionsXML(new List<string> { hd }, modifyValue);
+                    }
+                    return;
+                }
                 foreach (string hd in hDList)
                 {
                     temp = hd.Split('|');
@@ -776,10 +785,12 @@ namespace ZaldaRio
             }
             string userbyte = Convert.ToBase64String(Encoding.UTF8.GetBytes(username));
             userbyte = System.Xml.XmlConvert.EncodeName(userbyte);
+            XmlDocument otherUsersDoc = new XmlDocument();
             try
             {
                 if (File.Exists(xmlFilePath))
                 {
+                    otherUsersDoc.Load(xmlFilePath);
                     File.Delete(xmlFilePath);
                 }
             }
@@ -810,6 +821,14 @@ namespace ZaldaRio
                     textWritter.WriteEndElement();
                 }
                 textWritter.WriteEndElement();
+                // The other web users' nodes are written back as they were.
+                foreach (XmlNode otherUser in otherUsersDoc.SelectNodes("/CalvaBex/*"))
+                {
+                    if (otherUser.Name != userbyte)
+                    {
+                        otherUser.WriteTo(textWritter);
+                    }
+                }
                 textWritter.WriteEndElement();
                 textWritter.WriteEndDocument();
                 textWritter.Flush();
@@ -1065,8 +1084,7 @@ namespace ZaldaRio
                 {
                     if (HostDesc != null && HostDesc.Count > 0)
                     {
-                        // The writer rewrites only the list's last entry: the host's own goes last.
-                        WriteHostDescriptionsXML(HostDesc.OrderBy(d => d.Split('|')[0] == HostDes.Trim()).ToList(), "modifyUser");
+                        WriteHostDescriptionsXML(HostDesc, "modifyUser");
                     }
                 }
                 catch (Exception)
