@@ -58,7 +58,8 @@ namespace GartaZa
             {
                 objmainWindow.Am.Close();
             }
-            Environment.Exit(0);
+            // Window_Closed sends the cancel, ends the viewer and exits.
+            Close();
         }
         private void Window_Closed(object sender, EventArgs e)
         {

@@ -51,6 +51,7 @@ namespace RPCWebOpener
             InitializeComponent();
             Thread Networktr = new Thread(new ThreadStart(NetworkMonitor));
             Networktr.SetApartmentState(ApartmentState.STA);
+            Networktr.IsBackground = true;
             Networktr.Start();
             Thread.CurrentThread.CurrentUICulture = System.Globalization.CultureInfo.CurrentUICulture;
             Log.WriteErrorLog("Log-Language  Thread.CurrentThread.CurrentCulture-" + System.Globalization.CultureInfo.CurrentUICulture);
@@ -817,6 +818,7 @@ namespace RPCWebOpener
                 }
                 else
                 {
+                    httpResponse?.Close();
                     result = "NO INTERNET";
                     blnRetVal = false;
                     Log.WriteErrorLog("Not able to download -- No internet");
@@ -1668,6 +1670,7 @@ namespace RPCWebOpener
                     }
                     else
                     {
+                        httpResponse.Close();
                         result = "NO INTERNET";
                         blnRetVal = false;
                     }
@@ -1820,14 +1823,15 @@ namespace RPCWebOpener
                 {
                     strHostDescription = Base64Encode(App.HostDescription);
                 }
+                strHostDescription = System.Web.HttpUtility.JavaScriptStringEncode(strHostDescription);
 
                 if (App.username.Equals(App.OwnerTopicId) || string.IsNullOrEmpty(App.OwnerTopicId))
                 {
-                    cmdLine = "{\"message_type\":\"MESSAGE_TO\",\"to_machine_id\":\"" + Base64Decode(App.MachineId) + "\",\"to_username\":\"" + Base64Decode(App.username) + "\",message_details:{\"type\":\"connect\",\"hostdesc\":\"" + strHostDescription + "\",\"conntype\":\"0\",\"viewer_u_desc\":\"" + GetMACAddress(string.Empty) + "\",\"ip\":\"" + ipString + "\",\"issoundenabled\":\"0\",\"viewer_username\":\"\",\"firstname\":\"" + App.IsFirstName + "\",\"viewer_topicid\":\"\",\"pno\":\"2\",\"vproxy\":\"" + App.FirstBestproxy + "\",\"pref\":\"1\",\"rscp\":\"1\",\"icon\":\"2\",\"dnd\":\"1\",\"blk\":\"1\",\"pri\":\"" + bnotifypermission + "\",\"res\":\"1\",\"hostOsname\":\"" + App.hostOSUser + "\",\"hostOspass\":\"" + App.hostOSPass + "\", \"res\":\"" + App.ResValue + "\"  ,\"icp\":\"4\", \"video_fmt\":\"" + _check + "\",\"allow_deny\":\"" + App.IsAllowDeny + "\",\"reconnect\":\"0\",\"WinL\":\"1\",\"unicode\":\"" + _unicode + "\",\"RDP\":\"1\"}}";
+                    cmdLine = "{\"message_type\":\"MESSAGE_TO\",\"to_machine_id\":\"" + Base64Decode(App.MachineId) + "\",\"to_username\":\"" + Base64Decode(App.username) + "\",message_details:{\"type\":\"connect\",\"hostdesc\":\"" + strHostDescription + "\",\"conntype\":\"0\",\"viewer_u_desc\":\"" + GetMACAddress(string.Empty) + "\",\"ip\":\"" + ipString + "\",\"issoundenabled\":\"0\",\"viewer_username\":\"\",\"firstname\":\"" + App.IsFirstName + "\",\"viewer_topicid\":\"\",\"pno\":\"2\",\"vproxy\":\"" + App.FirstBestproxy + "\",\"pref\":\"1\",\"rscp\":\"1\",\"icon\":\"2\",\"dnd\":\"1\",\"blk\":\"1\",\"pri\":\"" + bnotifypermission + "\",\"res\":\"1\",\"hostOsname\":\"" + System.Web.HttpUtility.JavaScriptStringEncode(App.hostOSUser) + "\",\"hostOspass\":\"" + System.Web.HttpUtility.JavaScriptStringEncode(App.hostOSPass) + "\", \"res\":\"" + App.ResValue + "\"  ,\"icp\":\"4\", \"video_fmt\":\"" + _check + "\",\"allow_deny\":\"" + App.IsAllowDeny + "\",\"reconnect\":\"0\",\"WinL\":\"1\",\"unicode\":\"" + _unicode + "\",\"RDP\":\"1\"}}";
                 }
                 else
                 {
-                    cmdLine = "{\"message_type\":\"MESSAGE_TO\",\"to_machine_id\":\"" + Base64Decode(App.MachineId) + "\",\"to_username\":\"" + Base64Decode(App.OwnerTopicId) + "\",message_details:{\"type\":\"connect\",\"hostdesc\":\"" + strHostDescription + "\",\"conntype\":\"0\",\"viewer_u_desc\":\"" + GetMACAddress(string.Empty) + "\",\"ip\":\"" + ipString + "\",\"issoundenabled\":\"" + isonoff + "\",\"viewer_username\":\"\",\"firstname\":\"" + App.IsFirstName + "\",\"viewer_topicid\":\"" + Base64Decode(App.username) + "\",\"pno\":\"2\",\"vproxy\":\"" + App.FirstBestproxy + "\",\"pref\":\"0\",\"rscp\":\"1\",\"icon\":\"2\",\"dnd\":\"1\",\"blk\":\"1\",\"pri\":\"" + bnotifypermission + "\",\"res\":\"1\",\"hostOsname\":\"" + App.hostOSUser + "\",\"hostOspass\":\"" + App.hostOSPass + "\", \"res\":\"" + App.ResValue + "\"  ,\"icp\":\"4\", \"video_fmt\":\"" + _check + "\",\"allow_deny\":\"" + App.IsAllowDeny + "\",\"reconnect\":\"0\",\"WinL\":\"1\",\"unicode\":\"" + _unicode + "\",\"RDP\":\"1\"}}";
+                    cmdLine = "{\"message_type\":\"MESSAGE_TO\",\"to_machine_id\":\"" + Base64Decode(App.MachineId) + "\",\"to_username\":\"" + Base64Decode(App.OwnerTopicId) + "\",message_details:{\"type\":\"connect\",\"hostdesc\":\"" + strHostDescription + "\",\"conntype\":\"0\",\"viewer_u_desc\":\"" + GetMACAddress(string.Empty) + "\",\"ip\":\"" + ipString + "\",\"issoundenabled\":\"" + isonoff + "\",\"viewer_username\":\"\",\"firstname\":\"" + App.IsFirstName + "\",\"viewer_topicid\":\"" + Base64Decode(App.username) + "\",\"pno\":\"2\",\"vproxy\":\"" + App.FirstBestproxy + "\",\"pref\":\"0\",\"rscp\":\"1\",\"icon\":\"2\",\"dnd\":\"1\",\"blk\":\"1\",\"pri\":\"" + bnotifypermission + "\",\"res\":\"1\",\"hostOsname\":\"" + System.Web.HttpUtility.JavaScriptStringEncode(App.hostOSUser) + "\",\"hostOspass\":\"" + System.Web.HttpUtility.JavaScriptStringEncode(App.hostOSPass) + "\", \"res\":\"" + App.ResValue + "\"  ,\"icp\":\"4\", \"video_fmt\":\"" + _check + "\",\"allow_deny\":\"" + App.IsAllowDeny + "\",\"reconnect\":\"0\",\"WinL\":\"1\",\"unicode\":\"" + _unicode + "\",\"RDP\":\"1\"}}";
 
                 }
                 Log.WriteErrorLog("RPC Broadcast sttring sent for " + Base64Decode(App.MachineId));
@@ -2097,8 +2101,8 @@ namespace RPCWebOpener
                             if (HostConnectionDetails[3].ToLower() == "true")
                             {
                                 string[] cmdLine = App.strCmdLine.Split(' ');
-                                int hostVersionNumber = Convert.ToInt32(App.HostVersion.Replace(".", ""));
-                                if ((App.IsHostOSSet == "1" && hostVersionNumber >= 7649) || (App.IsHostOSSet == "2" && hostVersionNumber >= 7634))
+                                Version hostVersionNumber = new Version(App.HostVersion);
+                                if ((App.IsHostOSSet == "1" && hostVersionNumber >= new Version("7.6.49")) || (App.IsHostOSSet == "2" && hostVersionNumber >= new Version("7.6.34")))
                                 {
                                     ZaldaRio.Utilities.EncryptHostKey(HostConnectionDetails[0], ref cmdLine[2]);
                                 }
@@ -2372,7 +2376,7 @@ namespace RPCWebOpener
             Uri uri = new Uri(DownloadURL);
             objWebClient.DownloadProgressChanged += new System.Net.DownloadProgressChangedEventHandler(WebClientDownloadProgressChanged);
             objWebClient.DownloadFileCompleted += new System.ComponentModel.AsyncCompletedEventHandler(Client_DownloadFileCompleted);
-            objWebClient.DownloadFileAsync(uri, App.dataPath + "\\CalvaBex\\" + Setupname);
+            objWebClient.DownloadFileAsync(uri, Path.GetTempPath() + Setupname);
         }
         private void Client_DownloadFileCompleted(Object sender, AsyncCompletedEventArgs e)
         {
@@ -2542,7 +2546,8 @@ namespace RPCWebOpener
             System.Net.WebClient objWebClient = new System.Net.WebClient();
             objWebClient.DownloadFileCompleted += new System.ComponentModel.AsyncCompletedEventHandler(Client_OPenerDownloadFileCompleted);
             objWebClient.DownloadProgressChanged += new System.Net.DownloadProgressChangedEventHandler(WebClientOPenerDownloadProgressChanged);
-            objWebClient.DownloadFileAsync(new Uri(OpenerDownloadUrl), App.dataPath);
+            System.IO.Directory.CreateDirectory(App.dataPath + "\\GartaZa");
+            objWebClient.DownloadFileAsync(new Uri(OpenerDownloadUrl), App.dataPath + "\\GartaZa\\ZaldaRio.exe");
         }
         private void WebClientOPenerDownloadProgressChanged(Object sender, System.Net.DownloadProgressChangedEventArgs e)
         {
@@ -2580,7 +2585,7 @@ namespace RPCWebOpener
                 if ((exeName == "CalvaBexViewer.exe") || (exeName == "CalvaBex.exe"))
                 {
                     Log.WriteErrorLog("Installation Start ");
-                    InstallCalvaBex(exeName);
+                    new Thread(() => InstallCalvaBex(exeName)).Start();
                     Log.WriteErrorLog("Installation End ");
                 }
                 else
@@ -2603,15 +2608,14 @@ namespace RPCWebOpener
         {
             try
             {
-                Log.WriteErrorLog(" Downloaded exe path  " + App.dataPath + "\\CalvaBex\\" + exename);
-                if (System.IO.File.Exists(App.dataPath + "\\CalvaBex\\" + exename))
+                Log.WriteErrorLog(" Downloaded exe path  " + Path.GetTempPath() + exename);
+                if (System.IO.File.Exists(Path.GetTempPath() + exename))
                 {
-                    string InsPath = App.dataPath + "\\CalvaBex\\" + exename;
+                    string InsPath = Path.GetTempPath() + exename;
                     ProcessStartInfo start = new ProcessStartInfo();
-                    start.FileName = App.dataPath + "\\CalvaBex\\" + exename;
+                    start.FileName = Path.GetTempPath() + exename;
                     start.Arguments = "/SILENT /VERYSILENT /SUPPRESSMSGBOXES /NORESTART /WEB";
-                    System.Diagnostics.Process.Start(start);
-                    Thread.Sleep(10000);
+                    System.Diagnostics.Process.Start(start).WaitForExit();
                     IsRpcApplicationInstalled();
                     Log.WriteErrorLog(" Installation Completed - before launching RPC");
                     IniFile ini = new IniFile("Path.INI");
@@ -2730,14 +2734,22 @@ namespace RPCWebOpener
                 if ((exeName == "CalvaBexViewer.exe") || (exeName == "CalvaBex.exe"))
                 {
                     objWebClient1.DownloadProgressChanged += new System.Net.DownloadProgressChangedEventHandler((object send1, System.Net.DownloadProgressChangedEventArgs e1) => WebClientDownloadProgressChanged(send1, e1));
-                    objWebClient1.DownloadFileCompleted += new System.ComponentModel.AsyncCompletedEventHandler(Client_DownloadFileCompleted);
+                    objWebClient1.DownloadFileCompleted += new System.ComponentModel.AsyncCompletedEventHandler((object send1, AsyncCompletedEventArgs e1) =>
+                    {
+                        if (e1.Error != null)
+                        {
+                            Log.WriteErrorLog(" Backup download failed [" + e1.Error.Message + "]");
+                            Environment.Exit(0);
+                        }
+                        callOnDownloadComplete(exeName);
+                    });
                 }
                 else
                 {
                     objWebClient1.DownloadProgressChanged += new System.Net.DownloadProgressChangedEventHandler(WebClientOPenerDownloadProgressChanged);
                     objWebClient1.DownloadFileCompleted += new System.ComponentModel.AsyncCompletedEventHandler(Client_OPenerDownloadFileCompleted);
                 }
-                objWebClient1.DownloadFileAsync(uri1, App.dataPath + "\\CalvaBex\\" + exeName);
+                objWebClient1.DownloadFileAsync(uri1, Path.GetTempPath() + exeName);
             }
             catch (Exception ex)
             {
